@@ -4,21 +4,11 @@ using System.Text;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using NetFloorTool.Param;
-using NetFloorTool.Message;
-using Tftp.Net;
 using Newtonsoft.Json;
-using NetFloorTool.FileHandle;
-using NetFloorTool.Log;
-using NetFloorTool.Comm;
-using NetFloorTool.AccessControl;
-using MahApps.Metro.Controls;
 using NetFloorTool.Device;
-using NetFloorTool.Data;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using System.Windows.Threading;
-using MahApps.Metro.Behaviours;
 
 namespace NetFloorTool.Com
 {
@@ -52,13 +42,11 @@ namespace NetFloorTool.Com
                 Device.Firmware = value;
 
 
-            // This reads Address before the null check below, so a reply without Address fails
-            // here with a null dereference on the dynamic object.
-            value = jobject["Address"]["FloorNo"];
-            if (value != null)
-                Device.FloorNo = value;
             if (jobject["Address"] != null)
             {
+                value = jobject["Address"]["FloorNo"];
+                if (value != null)
+                    Device.FloorNo = value;
                 value = jobject["Address"]["AreaNo"];
                 if (value != null)
                     Device.AreaNo = value;

@@ -3,10 +3,7 @@ using System.Windows;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-using NetFloorTool.Database;
 using NetFloorTool.Network;
-using NetFloorTool.UIControl;
-using NetFloorTool.Util;
 
 namespace NetFloorTool.Com
 {

@@ -7,7 +7,7 @@ using System.Text;
 
 namespace NetFloorTool.Com
 {
-    public class ComEvent
+    public partial class ComEvent
     {
         public static void SendSerachEvent()
         {

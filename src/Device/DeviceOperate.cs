@@ -9,13 +9,9 @@ using Newtonsoft.Json.Converters;
 using System.Security.Cryptography;
 using ICSharpCode.SharpZipLib;
 using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.Checksums;
 using ICSharpCode.SharpZipLib.Tar;
 using System.Windows;
 using System.Windows.Controls;
-using MahApps.Metro;
-using MahApps.Metro.Controls;
-using MahApps.Metro.Controls.Dialogs;
 
 using System.Data.SQLite;
 

@@ -17,12 +17,8 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Converters;
 
-using MahApps.Metro;
-using MahApps.Metro.Controls;
-using MahApps.Metro.Controls.Dialogs;
 using System.Data.SQLite;
 
-using TFTP;
 using NetFloorTool.Network;
 using NetFloorTool.Com;
 using NetFloorTool.Device;
