@@ -101,7 +101,7 @@ namespace CodePlex.JPMikkers.TFTP
                 {
                     Block++;
                     byte[] Packet = new byte[4 + BlockSize];
-                    Length = Source.Read(Packet, 4, BlockSize);
+                    Length = Source.ReadAtLeast(Packet.AsSpan(4), BlockSize, false);
                     Packet[1] = OpData;
                     Packet[2] = (byte)(Block >> 8);
                     Packet[3] = (byte)Block;
