@@ -32,12 +32,11 @@ namespace NetFloorTool.Com
 
             var json = JsonConvert.SerializeObject(UpgradeObject);
 
-            // Array is one byte longer than the JSON, so the last byte stays zero and ends the
-            // string. The size counts characters, so any non-ASCII character becomes '?' and still
-            // fits.
-            byte[] DataBytes = new byte[json.Length + 1];
+            // Array is one byte longer than the UTF-8 JSON, so the last byte stays zero and ends
+            // the string; names outside ASCII travel as UTF-8, as contacts do.
+            byte[] DataBytes = new byte[System.Text.Encoding.UTF8.GetByteCount(json) + 1];
 
-            System.Text.Encoding.ASCII.GetBytes(json).CopyTo(DataBytes, 0);
+            System.Text.Encoding.UTF8.GetBytes(json).CopyTo(DataBytes, 0);
 
             Commucation.SendByUnicast(FloorComOrder.FLOORTOOL_COM_DEVICE_UPGRADE, DataBytes, DstIP);
         }

@@ -84,8 +84,8 @@ namespace NetFloorTool.Device
                 }
             }
             // Stores the full code, but the getter returns only the room part, so reading and
-            // writing back drops the unit.
-            set { _RoomNo = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("RoomNo")); }
+            // writing back drops the unit. UnitNo is raised too, as it derives from the same code.
+            set { _RoomNo = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("RoomNo")); PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("UnitNo")); }
         }
 
 

@@ -76,11 +76,11 @@ namespace NetFloorTool.Device
             {
                 //当前二次直播优先，则需要22-1001格式
                 String RoomString = RoomNo_TextBox.Text;
-                Regex regex = new Regex(@"^(?!0)\d{1,2}-(?!0+$)(?!^1000$)\d{1,4}$");
+                Regex regex = new Regex(@"^(?!0)\d{1,2}-(?!0+$)(?!1000$)\d{1,4}$");
                 bool b = regex.IsMatch(RoomString);
                 if (!b)
                 {
-                    Result_Label.Text = "";
+                    Result_Label.Text = Application.Current.Resources["The number is not valid"] as string;
                     return;
                 }
             }
@@ -98,8 +98,12 @@ namespace NetFloorTool.Device
             else
             {
                 // Key filtering allows only digits that keep the value within UInt32, but pasted
-                // or empty-after-edit text is not filtered the same way.
-                Contact.RoomNo = Convert.ToUInt32(RoomNo_TextBox.Text);
+                // text is not filtered the same way, so it is checked here.
+                if (!uint.TryParse(RoomNo_TextBox.Text, out Contact.RoomNo))
+                {
+                    Result_Label.Text = Application.Current.Resources["The number is not valid"] as string;
+                    return;
+                }
             }
             
             Contact.Name = Name_TextBox.Text;
@@ -129,9 +133,8 @@ namespace NetFloorTool.Device
                 Contact.UUID = gContact.UUID;
             }
             String JsonData = JsonConvert.SerializeObject(Contact);
-            // The buffer is twice the character count plus one, so the UTF-8 bytes always fit and
-            // at least one trailing zero byte follows them.
-            Byte[] sendBuff = new byte[JsonData.Length * 2 + 1];
+            // The buffer is the UTF-8 byte count plus one, so a trailing zero byte follows them.
+            Byte[] sendBuff = new byte[System.Text.Encoding.UTF8.GetByteCount(JsonData) + 1];
             System.Text.Encoding.UTF8.GetBytes(JsonData).CopyTo(sendBuff, 0);
             if(gOperation == Operation.Contact_Add)
             {

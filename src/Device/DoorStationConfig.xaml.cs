@@ -124,6 +124,7 @@ namespace NetFloorTool.Device
             // The server is stopped first so its endpoint is released before the next window
             // starts another one.
             gTFTPServer.Stop();
+            base.OnClosed(e);
 
             // File.Delete ignores missing files. Directory.Delete throws if the folder is absent;
             // that is caught, and it is the last step.
@@ -243,7 +244,13 @@ namespace NetFloorTool.Device
                 // freshly received file.
                 File.Delete(DBName);
             }
-            catch (Exception ex) { Console.WriteLine(ex.Message); }
+            catch (Exception ex)
+            {
+                // A pending save is dropped and the failure shown, so it is not taken for done.
+                Console.WriteLine(ex.Message);
+                SaveCardFileName = "";
+                MessageBox.Show(Application.Current.Resources["Fail"] as string);
+            }
         }
 
         //处理获取Contact数据库反馈
@@ -274,9 +281,9 @@ namespace NetFloorTool.Device
                                 Item.UUID = Reader["uuid"].ToString();
                                 // These columns are read only when the reader returns a non-null
                                 // value for them; otherwise the item keeps its default.
-                                if (Reader["sipaccount"] != null)
+                                if (Reader["sipaccount"] != DBNull.Value)
                                     Item.SIPAccount = Reader["sipaccount"].ToString();
-                                if (Reader["mappingroom"] != null)
+                                if (Reader["mappingroom"] != DBNull.Value)
                                     Item.RelateNo = Reader["mappingroom"].ToString();
 
                                 gContactList.Add(Item);
@@ -314,7 +321,12 @@ namespace NetFloorTool.Device
 
                 File.Delete(DBName);
             }
-            catch (Exception ex) { Console.WriteLine(ex.Message); }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.Message);
+                SaveContactFileName = "";
+                MessageBox.Show(Application.Current.Resources["Fail"] as string);
+            }
         }
 
         //添加卡到数据库
@@ -336,9 +348,10 @@ namespace NetFloorTool.Device
             //排序
             try
             {
-                // If any RoomNo does not parse, the sort and rebind are skipped and the new card
-                // simply stays at the end. Renumbering below still runs.
-                gCardList = new BindingList<CardInfo>(gCardList.OrderBy(t => Convert.ToUInt32(t.RoomNo)).ToList());
+                // A management card sorts as room 0, as on load. If any other RoomNo does not parse,
+                // the sort and rebind are skipped and the new card simply stays at the end.
+                // Renumbering below still runs.
+                gCardList = new BindingList<CardInfo>(gCardList.OrderBy(t => Convert.ToUInt32(t.RoomNo == "Manage" ? "0" : t.RoomNo)).ToList());
 
                 //重新载入数据
                 CardListView.ItemsSource = gCardList;
@@ -451,8 +464,8 @@ namespace NetFloorTool.Device
                 // 找到要删除的联系人，从列表里面删除
                 foreach (var ContactItem in gContactList)
                 {
-                    // The read-back IDs are 12-character strings, so a contact matches only if its
-                    // stored UUID is exactly those 12 characters.
+                    // The read-back IDs are up to 12 characters, so a contact matches only if its
+                    // stored UUID is exactly that ID.
                     if (Item.Equals(ContactItem.UUID))
                     {
                         gContactList.Remove(ContactItem);
@@ -608,8 +621,8 @@ namespace NetFloorTool.Device
                                     {
                                         // Each deleted contact is a fixed 12-byte ASCII record.
                                         // This matches the 12 bytes written per UUID in
-                                        // Delete_Button_Click, and a trailing partial record is
-                                        // ignored because Len rounds down.
+                                        // Delete_Button_Click, whose zero padding is trimmed, and a
+                                        // trailing partial record is ignored because Len rounds down.
                                         byte[] ChangeTemp = new byte[12];
                                         FileStream DelFile = File.OpenRead("DelContactListFeed");
                                         int Len = (int)DelFile.Length / 12;
@@ -620,7 +633,7 @@ namespace NetFloorTool.Device
                                         {
                                             DelFile.Read(ChangeTemp, 0, 12);
                                             // 转成字符串
-                                            DelContactList.Add(Encoding.ASCII.GetString(ChangeTemp));
+                                            DelContactList.Add(Encoding.ASCII.GetString(ChangeTemp).TrimEnd('\0'));
                                         }
 
                                         DelFile.Close();
@@ -884,8 +897,8 @@ namespace NetFloorTool.Device
                 {
                     ContactInfo DelTemp = (ContactInfo)ContactListView.SelectedItems[i];
                     // Exactly 12 bytes of the UUID are written. A UUID shorter than 12 ASCII
-                    // characters makes Write throw, and a longer one is cut to its first 12.
-                    DelFile.Write(Encoding.ASCII.GetBytes(DelTemp.UUID), 0, 12);
+                    // characters is padded with zero bytes, and a longer one is cut to its first 12.
+                    DelFile.Write(Encoding.ASCII.GetBytes(DelTemp.UUID.PadRight(12, '\0')), 0, 12);
                 }
 
                 DelFile.Close();

@@ -62,6 +62,14 @@ namespace DorbeZo.DeviceConfig
 
         private void RegisterCard()
         {
+            // Key filtering lets only digits in, but pasted text or a number past UInt32 gets here.
+            if (RoomNo_TextBox.Text.Length > 0 && !uint.TryParse(RoomNo_TextBox.Text, out _) ||
+                CardNo_TextBox.Text.Length > 0 && !uint.TryParse(CardNo_TextBox.Text, out _) ||
+                UnitNo_TextBox.Text.Length > 0 && !uint.TryParse(UnitNo_TextBox.Text, out _))
+            {
+                Result_Label.Text = Application.Current.Resources["The number is not valid"] as string;
+                return;
+            }
             if (RoomNo_TextBox.Text.Length == 0 || CardNo_TextBox.Text.Length == 0 ||
                    UnitNo_TextBox.Visibility == Visibility && UnitNo_TextBox.Text.Length ==0 && Convert.ToUInt32(RoomNo_TextBox.Text) != 0)
             {
