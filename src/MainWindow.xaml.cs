@@ -88,7 +88,7 @@ namespace NetFloorTool
         }
 
         //只允许输入数字
-        private void txtCount_TextChanged(object sender, TextCompositionEventArgs e)
+        private void TextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             e.Handled = new Regex("[^0-9]+").IsMatch(e.Text);
         }

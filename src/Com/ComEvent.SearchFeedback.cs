@@ -65,10 +65,10 @@ namespace NetFloorTool.Com
                     {
                         for (int i = 0; i < RoomNo.Count; i++)
                         {
-                            var tmp = RoomNo[i];
+                            var Item = RoomNo[i];
                             // Dictionary.Add throws on a repeated RingButton, which also lands in
                             // the catch and resets the device to single-room with one button.
-                            Device.DoorStationInfo.MultiDeviceRoomNo.Add((int)tmp["RingButton"], (string)tmp["RoomNo"]);
+                            Device.DoorStationInfo.MultiDeviceRoomNo.Add((int)Item["RingButton"], (string)Item["RoomNo"]);
                         }
                     }
                     else

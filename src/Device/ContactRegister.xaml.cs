@@ -208,7 +208,7 @@ namespace NetFloorTool.Device
         /// Shared by the room, name and related number boxes; each branch checks the sender, since
         /// one input can pass through several checks.
         /// </summary>
-        private void txtCount_TextChanged(object sender, TextCompositionEventArgs e)
+        private void TextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             if (sender == RoomNo_TextBox)
             {
@@ -259,7 +259,7 @@ namespace NetFloorTool.Device
             RegisterContact();
         }
 
-        private void txtCount_KeyDown(object sender, KeyEventArgs e)
+        private void SIPEditBox_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             if (sender == SIPEditBox1 || sender == SIPEditBox2 || sender == SIPEditBox3 || sender == SIPEditBox4)
             {

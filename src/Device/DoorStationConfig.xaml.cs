@@ -476,9 +476,9 @@ namespace NetFloorTool.Device
 
             //调整序号
             int i = 0;
-            foreach (var Card in gContactList)
+            foreach (var Contact in gContactList)
             {
-                Card.No = (i + 1).ToString();
+                Contact.No = (i + 1).ToString();
                 i = i + 1;
             }
         }
@@ -519,8 +519,8 @@ namespace NetFloorTool.Device
                                         // 接下来主要处理添加卡片反馈
                                         string jsonData = Encoding.Default.GetString(DataBuf);
                                         dynamic dnModel = JsonConvert.DeserializeObject(jsonData);
-                                        string strWebCallResult = dnModel.Result;
-                                        if (strWebCallResult.Equals("Success"))
+                                        string Result = dnModel.Result;
+                                        if (Result.Equals("Success"))
                                         {
                                             UInt32 UnitNo = 0;
                                             if (dnModel.UnitNo != null)
@@ -557,8 +557,8 @@ namespace NetFloorTool.Device
                                         // use the system's default code page.
                                         string jsonData = Encoding.UTF8.GetString(DataBuf);
                                         dynamic dnModel = JsonConvert.DeserializeObject(jsonData);
-                                        string strWebCallResult = dnModel.Result;
-                                        if (strWebCallResult.Equals("Success"))
+                                        string Result = dnModel.Result;
+                                        if (Result.Equals("Success"))
                                         {
                                             string RelatedNo = "";
 
@@ -585,10 +585,10 @@ namespace NetFloorTool.Device
                                     try
                                     {
                                         //读取删除卡列表
-                                        byte[] ChangeTemp;
+                                        byte[] Record;
                                         int Len;
 
-                                        ChangeTemp = new byte[4];
+                                        Record = new byte[4];
                                         FileStream DelFile = File.OpenRead("DelCardListFeed");
                                         // Each deleted card is a 4-byte unsigned number in machine
                                         // byte order, the same form Delete_Button_Click writes. A
@@ -599,8 +599,8 @@ namespace NetFloorTool.Device
 
                                         for (int i = 0; i < Len; i++)
                                         {
-                                            DelFile.Read(ChangeTemp, 0, 4);
-                                            DelCardList.Add(BitConverter.ToUInt32(ChangeTemp, 0));
+                                            DelFile.Read(Record, 0, 4);
+                                            DelCardList.Add(BitConverter.ToUInt32(Record, 0));
                                         }
 
                                         DelFile.Close();
@@ -623,7 +623,7 @@ namespace NetFloorTool.Device
                                         // This matches the 12 bytes written per UUID in
                                         // Delete_Button_Click, whose zero padding is trimmed, and a
                                         // trailing partial record is ignored because Len rounds down.
-                                        byte[] ChangeTemp = new byte[12];
+                                        byte[] Record = new byte[12];
                                         FileStream DelFile = File.OpenRead("DelContactListFeed");
                                         int Len = (int)DelFile.Length / 12;
 
@@ -631,9 +631,9 @@ namespace NetFloorTool.Device
 
                                         for (int i = 0; i < Len; i++)
                                         {
-                                            DelFile.Read(ChangeTemp, 0, 12);
+                                            DelFile.Read(Record, 0, 12);
                                             // 转成字符串
-                                            DelContactList.Add(Encoding.ASCII.GetString(ChangeTemp).TrimEnd('\0'));
+                                            DelContactList.Add(Encoding.ASCII.GetString(Record).TrimEnd('\0'));
                                         }
 
                                         DelFile.Close();
@@ -768,8 +768,8 @@ namespace NetFloorTool.Device
                                         // 主要处理修改联系人反馈
                                         string jsonData = Encoding.UTF8.GetString(DataBuf);
                                         dynamic dnModel = JsonConvert.DeserializeObject(jsonData);
-                                        string strWebCallResult = dnModel.Result;
-                                        if (strWebCallResult.Equals("Success"))
+                                        string Result = dnModel.Result;
+                                        if (Result.Equals("Success"))
                                         {
                                             string RelatedNo = "";
 
@@ -805,7 +805,7 @@ namespace NetFloorTool.Device
         }
 
         //文本框输入检测
-        private void txtCount_TextChanged(object sender, TextCompositionEventArgs e)
+        private void TextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             // Any typed text containing a non-digit is rejected, so typing adds only digits to
             // these boxes.

@@ -53,7 +53,7 @@ namespace NetFloorTool.Page
             
 
             double Top = 60;
-            double Add = 40;
+            double Step = 40;
             for (int i = 0; i < Info.DoorStationInfo.RingButton;i++ )
             {
                 Label FamilyLabel = new Label();
@@ -69,7 +69,7 @@ namespace NetFloorTool.Page
                 RoomNo_TextBox.Height = 35;
                 RoomNo_TextBox.FontSize = 18;
                 RoomNo_TextBox.MaxLength = 4;
-                RoomNo_TextBox.PreviewTextInput += txtCount_TextChanged;
+                RoomNo_TextBox.PreviewTextInput += TextBox_PreviewTextInput;
                 if (0 == Info.DoorStationInfo.MultiDeviceRoomNo.Count)
                     RoomNo_TextBox.Text = Info.RoomNo;
                 else
@@ -90,7 +90,7 @@ namespace NetFloorTool.Page
                 MainCanvas.Children.Add(RoomNo_TextBox);
                 RoomNo_TextBox.SetValue(Canvas.TopProperty, Top);
                 RoomNo_TextBox.SetValue(Canvas.LeftProperty, (double)430);
-                Top = Top + Add;
+                Top = Top + Step;
             }
 
             if (((Info.DoorStationInfo.RingButton * 40) + 40) > 480)
@@ -98,7 +98,7 @@ namespace NetFloorTool.Page
         }
 
         //Only Int
-        private void txtCount_TextChanged(object sender, TextCompositionEventArgs e)
+        private void TextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             e.Handled = new Regex("[^0-9]+").IsMatch(e.Text);
         }

@@ -43,19 +43,19 @@ namespace DorbeZo.DeviceConfig
         /// </summary>
         private void SetItemPos()
         {
-            double left = 20;
+            double top = 20;
             double interval = 40;
-            Control[] tt = new Control[] { UnitNo_TextBox, RoomNo_TextBox, CardNo_TextBox };
-            Control[] tl = new Control[] { UnitNo_Label, RoomNo_Label, CardNo_Label};
-            for (int i = 0; i < tl.Count(); i++)
+            Control[] boxes = new Control[] { UnitNo_TextBox, RoomNo_TextBox, CardNo_TextBox };
+            Control[] labels = new Control[] { UnitNo_Label, RoomNo_Label, CardNo_Label};
+            for (int i = 0; i < labels.Count(); i++)
             {
-                if (tt[i].Visibility == Visibility.Visible)
+                if (boxes[i].Visibility == Visibility.Visible)
                 {
-                    Canvas.SetTop(tl[i], left);
-                    Canvas.SetLeft(tl[i], 20);
-                    Canvas.SetTop(tt[i], left);
-                    Canvas.SetLeft(tt[i], 180);
-                    left += interval;
+                    Canvas.SetTop(labels[i], top);
+                    Canvas.SetLeft(labels[i], 20);
+                    Canvas.SetTop(boxes[i], top);
+                    Canvas.SetLeft(boxes[i], 180);
+                    top += interval;
                 }
             }
         }
@@ -133,11 +133,11 @@ namespace DorbeZo.DeviceConfig
                         case FloorComOrder.FLOORTOOL_COM_REGISTER_CARD_FEEDBACK:
                             {
                                 string str = System.Text.Encoding.Default.GetString(DataBuf);
-                                dynamic stuff = (JObject)JsonConvert.DeserializeObject(str);
+                                dynamic reply = (JObject)JsonConvert.DeserializeObject(str);
                                 // Result is used as a key into the application resources to show a
                                 // localized reply. If no resource matches, the label text becomes
                                 // null.
-                                str = stuff["Result"];
+                                str = reply["Result"];
                                 if (str != null)
                                     Result_Label.Dispatcher.Invoke(() => Result_Label.Text = Application.Current.Resources[str] as string);
                             }
@@ -149,7 +149,7 @@ namespace DorbeZo.DeviceConfig
             });
         }
 
-        private void txtCount_TextChanged(object sender, TextCompositionEventArgs e)
+        private void TextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             // This blocks any typed text containing a non-digit.
             e.Handled = new Regex("[^0-9]+").IsMatch(e.Text);
