@@ -121,7 +121,6 @@ namespace NetFloorTool.Com
                     break;
 
                 default:
-                    ;
                     break;
             }
         }

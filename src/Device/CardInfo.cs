@@ -44,12 +44,10 @@ namespace NetFloorTool.Device
                 // string. Null or text outside int range throws as well.
                 int rNo = int.Parse(_RoomNo);
                 int unit = 0;
-                int room = 0;
 
                 // For example, code 30215 gives unit 3 and room 215, and 215 gives unit 0, which
                 // shows as an empty string.
                 unit = rNo / 10000;
-                room = rNo % 10000;
 
                 if (unit==0)
                     return "";
@@ -74,10 +72,8 @@ namespace NetFloorTool.Device
                 else
                 {
                     int rNo = int.Parse(_RoomNo);
-                    int unit = 0;
                     int room = 0;
 
-                    unit = rNo / 10000;
                     room = rNo % 10000;
 
                     return room.ToString();

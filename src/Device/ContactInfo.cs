@@ -48,10 +48,8 @@ namespace NetFloorTool.Device
                 // text outside int range throws too.
                 int rNo = int.Parse(_RoomNo);
                 int unit = 0;
-                int room = 0;
 
                 unit = rNo / 10000;
-                room = rNo % 10000;
 
                 if (unit == 0)
                     return "";
@@ -78,7 +76,7 @@ namespace NetFloorTool.Device
                 room = rNo % 10000;
 
                 if (unit!=0) 
-                    return UnitNo.ToString()+"-"+room.ToString();
+                    return UnitNo+"-"+room.ToString();
                 else return room.ToString();
             }
             set 
@@ -102,10 +100,8 @@ namespace NetFloorTool.Device
             get 
             { 
                 int rNo = int.Parse(_RoomNo);
-                int unit = 0;
                 int room = 0;
 
-                unit = rNo / 10000;
                 room = rNo % 10000;
 
                 return room.ToString();

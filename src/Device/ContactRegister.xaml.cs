@@ -77,8 +77,7 @@ namespace NetFloorTool.Device
                 //当前二次直播优先，则需要22-1001格式
                 String RoomString = RoomNo_TextBox.Text;
                 Regex regex = new Regex(@"^(?!0)\d{1,2}-(?!0+$)(?!1000$)\d{1,4}$");
-                bool b = regex.IsMatch(RoomString);
-                if (!b)
+                if (!regex.IsMatch(RoomString))
                 {
                     Result_Label.Text = Application.Current.Resources["The number is not valid"] as string;
                     return;
@@ -185,7 +184,7 @@ namespace NetFloorTool.Device
                                 }
                                 str = json_result["Result"];
                                 if(str != null)
-                                    Result_Label.Dispatcher.Invoke(() => Result_Label.Text = Application.Current.Resources["" + str + ""] as string);
+                                    Result_Label.Dispatcher.Invoke(() => Result_Label.Text = Application.Current.Resources[str] as string);
                                 
                                 break;
                             }
@@ -195,7 +194,7 @@ namespace NetFloorTool.Device
                                 dynamic json_result = (JObject)JsonConvert.DeserializeObject(str);
                                 str = json_result["Result"];
                                 if (str != null)
-                                    Result_Label.Dispatcher.Invoke(() => Result_Label.Text = Application.Current.Resources["" + str + ""] as string);
+                                    Result_Label.Dispatcher.Invoke(() => Result_Label.Text = Application.Current.Resources[str] as string);
                                 break;
                             }
                     }

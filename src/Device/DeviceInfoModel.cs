@@ -158,7 +158,7 @@ namespace NetFloorTool.Device
         {
             get
             {
-                return _RoomNo.ToString();
+                return _RoomNo;
             }
             set
             {
@@ -174,7 +174,7 @@ namespace NetFloorTool.Device
         {
             get
             {
-                return _Extension.ToString();
+                return _Extension;
             }
             set
             {
@@ -188,7 +188,7 @@ namespace NetFloorTool.Device
         {
             get
             {
-                return _RelatedNo.ToString();
+                return _RelatedNo;
             }
             set
             {
@@ -252,7 +252,7 @@ namespace NetFloorTool.Device
                 else if (_UnitNo == "0")
                     return "";
                 else
-                    return _UnitNo.ToString();
+                    return _UnitNo;
             }
             set
             {
@@ -283,7 +283,7 @@ namespace NetFloorTool.Device
                 if (_FloorNo == "0")
                     return "";
                 else
-                    return _FloorNo.ToString();
+                    return _FloorNo;
             }
             set
             {

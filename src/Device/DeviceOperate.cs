@@ -96,7 +96,7 @@ namespace NetFloorTool.Device
                 return true;
                 
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
                 return false;
             }
@@ -136,7 +136,7 @@ namespace NetFloorTool.Device
                     }
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
                 return false;
             }
@@ -167,7 +167,7 @@ namespace NetFloorTool.Device
                     }
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
                 return false;
             }

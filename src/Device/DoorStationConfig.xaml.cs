@@ -93,7 +93,7 @@ namespace NetFloorTool.Device
                 DialTab_ComboBox.Visibility = System.Windows.Visibility.Hidden;
             }
 
-            DialTab_ComboBox.SelectedIndex = (int)Info.FloorDoorStationInfo.DialTab;
+            DialTab_ComboBox.SelectedIndex = Info.FloorDoorStationInfo.DialTab;
             
             // Setting the index raises Type_ComboBox_SelectionChanged, which sets the same
             // visibility and may change UnitNo_TextBox. The text is overwritten with the device
@@ -719,12 +719,11 @@ namespace NetFloorTool.Device
                                             Sfd.DefaultExt = "bin";
                                             if (Sfd.ShowDialog() == true)
                                             {
-                                                FileFullName = Sfd.FileName.ToString();
+                                                FileFullName = Sfd.FileName;
 
                                                 FileName = FileFullName.Substring(FileFullName.LastIndexOf("\\") + 1);
                                                 FilePath = FileFullName.Substring(0, FileFullName.LastIndexOf("\\"));
-                                                TargetFile = FileName;
-                                                TargetFile = FilePath + "\\" + TargetFile;
+                                                TargetFile = FilePath + "\\" + FileName;
                                                 // File.Copy below does not overwrite, so any
                                                 // existing target is removed first. The temporary
                                                 // export is deleted once copied.
@@ -923,12 +922,11 @@ namespace NetFloorTool.Device
                 Sfd.DefaultExt = "db";
                 if (Sfd.ShowDialog() == true)
                 {
-                    FileFullName = Sfd.FileName.ToString();
+                    FileFullName = Sfd.FileName;
 
                     FileName = FileFullName.Substring(FileFullName.LastIndexOf("\\") + 1);
                     FilePath = FileFullName.Substring(0, FileFullName.LastIndexOf("\\"));
-                    TargetFile = FileName;
-                    TargetFile = FilePath + "\\" + TargetFile;
+                    TargetFile = FilePath + "\\" + FileName;
                     // The feedback handler copies with File.Copy, which does not overwrite, so any
                     // existing target file is removed here first.
                     File.Delete(TargetFile);
@@ -971,12 +969,11 @@ namespace NetFloorTool.Device
                 ofd.DefaultExt = "db";
                 if (ofd.ShowDialog() == true)
                 {
-                    FileFullName = ofd.FileName.ToString();
+                    FileFullName = ofd.FileName;
 
                     FileName = FileFullName.Substring(FileFullName.LastIndexOf("\\") + 1);
                     FilePath = FileFullName.Substring(0, FileFullName.LastIndexOf("\\"));
-                    TargetFile = FileName;
-                    TargetFile = FilePath + "\\" + TargetFile;
+                    TargetFile = FilePath + "\\" + FileName;
 
                     if (sender == Download_Button)
                     {
@@ -1065,12 +1062,11 @@ namespace NetFloorTool.Device
                 ofd.DefaultExt = "bin";
                 if (ofd.ShowDialog() == true)
                 {
-                    FileFullName = ofd.FileName.ToString();
+                    FileFullName = ofd.FileName;
 
                     FileName = FileFullName.Substring(FileFullName.LastIndexOf("\\") + 1);
                     FilePath = FileFullName.Substring(0, FileFullName.LastIndexOf("\\"));
-                    TargetFile = FileName;
-                    TargetFile = FilePath + "\\" + TargetFile;
+                    TargetFile = FilePath + "\\" + FileName;
 
                     MessageBoxResult Result = MessageBox.Show(Application.Current.Resources["This operation will overwrite the config of the device"] as string, "Warn", MessageBoxButton.YesNo, MessageBoxImage.Question);
                     if (Result == MessageBoxResult.No)

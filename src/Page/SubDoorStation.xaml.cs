@@ -49,7 +49,7 @@ namespace NetFloorTool.Page
             InitializeComponent();
             gDeviceInfo = Info;
 
-            UnitNo_TextBox.Text = Info.UnitNo.ToString();
+            UnitNo_TextBox.Text = Info.UnitNo;
             
 
             double Top = 60;

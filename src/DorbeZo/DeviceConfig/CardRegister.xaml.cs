@@ -127,8 +127,7 @@ namespace DorbeZo.DeviceConfig
                 SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext(Application.Current.Dispatcher));
                 SynchronizationContext.Current.Post(pl =>
                 {
-                    FloorComOrder orderx = Order;
-                    switch (orderx)
+                    switch (Order)
                     {
                         case FloorComOrder.FLOORTOOL_COM_REGISTER_CARD_FEEDBACK:
                             {
