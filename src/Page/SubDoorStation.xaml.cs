@@ -93,8 +93,8 @@ namespace NetFloorTool.Page
                 Top = Top + Step;
             }
 
-            if (((Info.DoorStationInfo.RingButton * 40) + 40) > 480)
-                MainCanvas.Height = (Info.DoorStationInfo.RingButton * 40) + 40;
+            if (((Info.DoorStationInfo.RingButton * Step) + Step) > 480)
+                MainCanvas.Height = (Info.DoorStationInfo.RingButton * Step) + Step;
         }
 
         //Only Int
