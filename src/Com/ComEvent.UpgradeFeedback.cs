@@ -16,8 +16,8 @@ namespace NetFloorTool.Com
         {
             // Decoded with the machine's default ANSI code page, so the text must use only
             // characters that code page maps the same way as the sender.
-            string jsonstr = System.Text.Encoding.Default.GetString(RecvBuf);
-            dynamic job = (JObject)JsonConvert.DeserializeObject(jsonstr);
+            string text = System.Text.Encoding.Default.GetString(RecvBuf);
+            dynamic json = (JObject)JsonConvert.DeserializeObject(text);
             // Feedback is applied to the first device whose IP matches the sender; messages from
             // unknown addresses are ignored.
             int DevIndex = -1;
@@ -36,33 +36,33 @@ namespace NetFloorTool.Com
 
             // Assigning from the dynamic JObject converts the token to string; a missing "Type"
             // gives null and Length then throws.
-            jsonstr = job["Type"];
-            if (jsonstr.Length > 0)
+            text = json["Type"];
+            if (text.Length > 0)
             {
-                if (jsonstr.Equals("Download"))
+                if (text.Equals("Download"))
                 {
                     // "Error" carries the stage, not only failures: "Start" means the step began,
                     // anything else is shown after "Fail".
-                    jsonstr = job["Error"];
-                    if (jsonstr.Length > 0)
+                    text = json["Error"];
+                    if (text.Length > 0)
                     {
-                        switch (jsonstr)
+                        switch (text)
                         {
                             case "Start":
                                 DeviceInfoCollection.DeviceList[DevIndex].Message = "Downloading";
                                 break;
                             default:
-                                DeviceInfoCollection.DeviceList[DevIndex].Message = "Fail " + jsonstr;
+                                DeviceInfoCollection.DeviceList[DevIndex].Message = "Fail " + text;
                                 break;
                         }
                     }
                 }
-                else if (jsonstr.Equals("Burn"))
+                else if (text.Equals("Burn"))
                 {
-                    jsonstr = job["Error"];
-                    if (jsonstr.Length > 0)
+                    text = json["Error"];
+                    if (text.Length > 0)
                     {
-                        switch (jsonstr)
+                        switch (text)
                         {
                             case "Start":
                                 DeviceInfoCollection.DeviceList[DevIndex].Message = "Upgrading";
@@ -73,7 +73,7 @@ namespace NetFloorTool.Com
                                 DeviceInfoCollection.DeviceList[DevIndex].Message = "Upgrade OK";
                                 break;
                             default:
-                                DeviceInfoCollection.DeviceList[DevIndex].Message = "Fail " + jsonstr;
+                                DeviceInfoCollection.DeviceList[DevIndex].Message = "Fail " + text;
                                 break;
                         }
                     }
